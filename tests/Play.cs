@@ -44,6 +44,11 @@ namespace Game.Tests
         internal void Move(float x, float y) { Mouse.position.Set(new Vector2(x, y)); Frames(1); }
         internal void Up() { Mouse.leftButton.Set(false); Frames(1); }
 
+        /// <summary>NightCamp's 1200 × 675 frame fills the screen at 16/15: clicks at frame pixels from its top-left corner.</summary>
+        internal void ClickFrame(float x, float y) => Click(x * 16 / 15, 720 - y * 16 / 15);
+        internal void DownFrame(float x, float y) => Down(x * 16 / 15, 720 - y * 16 / 15);
+        internal void MoveFrame(float x, float y) => Move(x * 16 / 15, 720 - y * 16 / 15);
+
         /// <summary>Every visible, non-empty text in hierarchy order, as the example's show prints them.</summary>
         internal List<string> Texts()
         {
@@ -52,6 +57,8 @@ namespace Game.Tests
             return texts;
         }
         internal bool Shows(string text) => Texts().Contains(text);
+
+        internal T Named<T>(string name) where T : Component => All<T>().Find(c => c.gameObject.name == name);
 
         /// <summary>The components of type T on active objects under the game, in hierarchy order.</summary>
         internal List<T> All<T>() where T : class
