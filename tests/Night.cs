@@ -58,6 +58,24 @@ namespace Game.Tests
             while (play.Game().Clock < clock) { play.Game().Heat = 90; play.Wait(Mathf.Min(1, clock - play.Game().Clock + .02f)); }
         }
 
+        /// <summary>Skips to the last second of the night, kept fed, and runs it to dawn.</summary>
+        internal static void Dawn(this Play play)
+        {
+            play.Game().Clock = 299;
+            for (int frame = 0; frame < 120 && !play.Game().Dawn; frame++) { play.Game().Heat = 90; play.Frames(1); }
+        }
+
+        /// <summary>On the trail: steps to the lane, then runs right until the stretch changes, the wolf comes or 5 s pass.</summary>
+        internal static void RunRight(this Play play, float lane)
+        {
+            var game = play.Game();
+            int stretch = game.TrailStage * 3 + game.TrailStretch;
+            play.WalkTo(new Vector2(game.Player.x, lane));
+            play.Keys.rightArrowKey.Set(true); play.Keys.leftShiftKey.Set(true);
+            for (int frame = 0; frame < 300 && game.TrailStage * 3 + game.TrailStretch == stretch && game.Ending == 0 && !game.Wolf.Active; frame++) play.Frames(1);
+            play.Keys.rightArrowKey.Set(false); play.Keys.leftShiftKey.Set(false);
+        }
+
         /// <summary>A left click at a world point, through the camera and the canvas scale.</summary>
         internal static void ClickWorld(this Play play, Vector2 world)
         {
