@@ -8,11 +8,11 @@ using System.IO;
 namespace UnityEngine
 {
     public enum TextureFormat { RGBA32 }
-    public enum TextureWrapMode { Repeat, Clamp }
-    public enum FilterMode { Point, Bilinear }
+    public enum TextureWrapMode { Clamp }
+    public enum FilterMode { Bilinear }
     public enum SpriteMeshType { FullRect }
     public enum TextAnchor { MiddleLeft, MiddleCenter, MiddleRight }
-    public enum FontStyle { Normal, Italic }
+    public enum FontStyle { Italic }
 
     public class Texture : Object
     {

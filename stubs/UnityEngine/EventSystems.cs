@@ -5,17 +5,9 @@ using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems
 {
-    public class BaseEventData
-    {
-        internal BaseEventData(EventSystem eventSystem) => EventSystem = eventSystem;
-        internal EventSystem EventSystem { get; }
-    }
+    public class BaseEventData { }
 
-    public class PointerEventData : BaseEventData
-    {
-        internal PointerEventData(EventSystem eventSystem, Vector2 position) : base(eventSystem) => Position = position;
-        internal Vector2 Position { get; }
-    }
+    public class PointerEventData : BaseEventData { }
 
     public enum EventTriggerType { PointerEnter }
 

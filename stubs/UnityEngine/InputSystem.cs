@@ -67,7 +67,7 @@ namespace UnityEngine.InputSystem.UI
                 hovered = target;
                 if (hovered)
                 {
-                    var data = new PointerEventData(EventSystem.current, point);
+                    var data = new PointerEventData();
                     foreach (var c in hovered.Components.ToArray())
                     {
                         if (c is Selectable s) s.OnPointerEnter(data);

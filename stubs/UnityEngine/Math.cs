@@ -24,7 +24,6 @@ namespace UnityEngine
         public static Vector2 operator *(Vector2 a, float d) => new(a.x * d, a.y * d);
         public static Vector2 operator *(float d, Vector2 a) => new(a.x * d, a.y * d);
         public static implicit operator Vector3(Vector2 v) => new(v.x, v.y, 0);
-        public override string ToString() => $"({x:0.##}, {y:0.##})";
     }
 
     public struct Vector3

@@ -28,11 +28,10 @@ namespace UnityEngine.UI
     public sealed class VertexHelper
     {
         internal readonly List<Vector3> Positions = new();
-        internal readonly List<Color> Colors = new();
         internal readonly List<int> Triangles = new();
         public int currentVertCount => Positions.Count;
-        public void Clear() { Positions.Clear(); Colors.Clear(); Triangles.Clear(); }
-        public void AddVert(Vector3 position, Color color, Vector2 uv) { Positions.Add(position); Colors.Add(color); }
+        public void Clear() { Positions.Clear(); Triangles.Clear(); }
+        public void AddVert(Vector3 position, Color color, Vector2 uv) => Positions.Add(position);
         public void AddTriangle(int a, int b, int c) { Triangles.Add(a); Triangles.Add(b); Triangles.Add(c); }
     }
 
@@ -48,8 +47,6 @@ namespace UnityEngine.UI
         internal override void Added() => SetVerticesDirty();
         public void SetVerticesDirty() => marked.Add(this);
         public Rect GetPixelAdjustedRect() => rectTransform.rect;
-        public bool IsActive() => isActiveAndEnabled;
-
         /// <summary>A plain quad over the rect in the graphic's colour.</summary>
         protected virtual void OnPopulateMesh(VertexHelper vh)
         {
@@ -87,7 +84,7 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced }
+        public enum Type { Sliced }
         public Sprite sprite { get; set; }
         public Type type { get; set; }
     }
