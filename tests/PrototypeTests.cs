@@ -43,18 +43,36 @@ namespace Game.Tests
             return int.Parse(line.Split(' ')[1], CultureInfo.InvariantCulture);
         }
 
-        /// <summary>Presses on the note, holds its lower-left corner over the fire for the time, then releases.</summary>
+        /// <summary>Presses on the note and gives the screen point where the cursor holds its lower-left corner over the fire.</summary>
+        static Vector2 GrabNote(Play play)
+        {
+            Vector2 note = Centre(play.Named<RectTransform>("Note"));
+            play.Down(note.x, note.y);
+            return Centre(play.Named<RectTransform>("Fire")) + new Vector2(278, -15);
+        }
+
+        /// <summary>Holds the note's corner over the fire for the time, then releases it.</summary>
         static void BurnNote(Play play, float seconds)
         {
             Vector2 note = Centre(play.Named<RectTransform>("Note"));
             play.Move(note.x, note.y);
             play.Wait(.3f);
-            note = Centre(play.Named<RectTransform>("Note"));
-            play.Down(note.x, note.y);
-            Vector2 fire = Centre(play.Named<RectTransform>("Fire"));
-            play.Move(fire.x + 278, fire.y - 15);
+            Vector2 over = GrabNote(play);
+            play.Move(over.x, over.y);
             play.Wait(seconds);
             play.Up();
+        }
+
+        /// <summary>Fetches the branch from the clearing, burns lines of the note, then puts the branch on the fire.</summary>
+        static void FeedTheFire(Play play, int lines)
+        {
+            ClickOn(play, "К опушке  →");
+            play.Wait(1.2f);
+            ClickOn(play, "Подобрать ветку");
+            ClickOn(play, "←  К костру");
+            play.Wait(1.2f);
+            for (int line = 0; line < lines; line++) BurnNote(play, 1);
+            ClickOn(play, "Подбросить ветку");
         }
 
         [Fact]
@@ -68,7 +86,7 @@ namespace Game.Tests
             Assert.DoesNotContain("Иди по левому берегу.", play.Texts());
             Assert.Contains("Я оставил ключ под кружкой.", play.Texts());
             Assert.InRange(Heat(play), heat + 13 - 2 - 1, heat + 13 - 2 + 1);
-            Assert.Null(play.Named<RawImage>("Mitten"));
+            Assert.Null(play.Named<Image>("Mitten"));
             BurnNote(play, 2);
             Assert.DoesNotContain("Я оставил ключ под кружкой.", play.Texts());
             Assert.DoesNotContain("Домик сразу за ельником.", play.Texts());
@@ -78,19 +96,18 @@ namespace Game.Tests
         public void MovingTheNoteAwayOrLeavingTheFrameSavesTheLine()
         {
             using var play = Start();
-            Vector2 note = Centre(play.Named<RectTransform>("Note"));
-            play.Down(note.x, note.y);
-            Vector2 fire = Centre(play.Named<RectTransform>("Fire"));
-            play.Move(fire.x + 278, fire.y - 15);
+            Vector2 over = GrabNote(play);
+            play.Move(over.x, over.y);
+            Assert.NotNull(play.Named<Image>("Mitten"));
             play.Wait(.5f);
-            play.Move(fire.x + 500, fire.y - 15);
-            play.Move(fire.x + 278, fire.y - 15);
+            play.Move(over.x + 222, over.y);
+            play.Move(over.x, over.y);
             play.Wait(.5f);
             Assert.Contains("Иди по левому берегу.", play.Texts());
             Assert.Contains("Держи край листа у огня. Отведи руку, чтобы спасти текст.", play.Texts());
             play.Move(-10, 300);
             Assert.Contains("Зажми ЛКМ на записке и поднеси её к огню. На опушке есть ветка.", play.Texts());
-            play.Move(fire.x + 278, fire.y - 15);
+            play.Move(over.x, over.y);
             play.Wait(1);
             play.Up();
             Assert.Contains("Иди по левому берегу.", play.Texts());
@@ -156,15 +173,7 @@ namespace Game.Tests
         public void DawnShowsTheSavedLinesAndEachBankLeadsToItsEnding()
         {
             using var play = Start();
-            ClickOn(play, "К опушке  →");
-            play.Wait(1.2f);
-            ClickOn(play, "Подобрать ветку");
-            ClickOn(play, "←  К костру");
-            play.Wait(1.2f);
-            BurnNote(play, 1);
-            BurnNote(play, 1);
-            BurnNote(play, 1);
-            ClickOn(play, "Подбросить ветку");
+            FeedTheFire(play, 3);
             Assert.Equal(100, Heat(play));
             play.Wait(77);
             Assert.Contains("РАССВЕТ", play.Texts());
@@ -180,14 +189,7 @@ namespace Game.Tests
         public void SavedLinesShowAtDawnAndTheBridgeEndsTheNightToo()
         {
             using var play = Start();
-            ClickOn(play, "К опушке  →");
-            play.Wait(1.2f);
-            ClickOn(play, "Подобрать ветку");
-            ClickOn(play, "←  К костру");
-            play.Wait(1.2f);
-            BurnNote(play, 1);
-            BurnNote(play, 1);
-            ClickOn(play, "Подбросить ветку");
+            FeedTheFire(play, 2);
             play.Wait(78);
             Assert.Contains("Домик сразу за ельником.", play.Texts());
             Assert.DoesNotContain("Я оставил ключ под кружкой.", play.Texts());
@@ -209,10 +211,7 @@ namespace Game.Tests
         public void ABurnsOvershootCountsTowardTheNextLine()
         {
             using var play = Start();
-            Vector2 note = Centre(play.Named<RectTransform>("Note"));
-            play.Down(note.x, note.y);
-            Vector2 fire = Centre(play.Named<RectTransform>("Fire"));
-            play.Mouse.position.Set(new Vector2(fire.x + 278, fire.y - 15));
+            play.Mouse.position.Set(GrabNote(play));
             for (int frame = 0; frame < 3; frame++) EngineLoop.RunFrame(.6f);
             Assert.DoesNotContain("Я оставил ключ под кружкой.", play.Texts());
             Assert.Contains("Домик сразу за ельником.", play.Texts());
