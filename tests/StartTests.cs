@@ -27,6 +27,7 @@ namespace Game.Tests
             using var play = new Play(typeof(CampPrototype));
             Assert.Contains("КОСТЁР ЕСТ СЛОВА", play.Texts());
             Assert.Contains("Кликни, чтобы начать ночь", play.Texts());
+            Assert.All(play.All<Image>(), image => Assert.Equal(4, image.Mesh.currentVertCount));
             play.Wait(1);
             Assert.Contains("Тепло 48    ·    Рассвет 82 с", play.Texts());
             play.Press(play.Keys.spaceKey);
