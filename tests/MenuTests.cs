@@ -15,7 +15,7 @@ namespace Game.Tests
         const float SliderLeft = 581, SliderWidth = 172, MasterY = 244, EffectsY = 372, FullscreenY = 440, BackY = 513;
         const float DefeatX = 600, RetryY = 416, DefeatMainMenuY = 485;
 
-        static Play Start(string prefs = null) { var play = new Play(typeof(NightCamp), prefs); return play; }
+        static Play Start(string prefs = null) => new(typeof(NightCamp), prefs);
         static NightCamp Game(Play play) => play.Root.GetComponent<NightCamp>();
 
         [Fact]

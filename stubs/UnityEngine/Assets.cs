@@ -24,11 +24,10 @@ namespace UnityEngine
 
     public sealed class Texture2D : Texture
     {
-        private Color32[] pixels;
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) { this.width = width; this.height = height; }
-        public void SetPixels32(Color32[] colors) => pixels = (Color32[])colors.Clone();
-        /// <summary>With makeNoLongerReadable the CPU copy is dropped, as the engine does.</summary>
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { if (makeNoLongerReadable) pixels = null; }
+        /// <summary>There is no renderer and nothing reads pixels back, so the pixels are not kept.</summary>
+        public void SetPixels32(Color32[] colors) { }
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
     }
 
     public sealed class Sprite : Object

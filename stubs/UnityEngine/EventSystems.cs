@@ -14,10 +14,10 @@ namespace UnityEngine.EventSystems
     public class EventSystem : MonoBehaviour
     {
         public static EventSystem current { get; private set; }
-        private GameObject selected;
         internal override void Added() => current = this;
         private void OnDestroy() { if (current == this) current = null; }
-        public void SetSelectedGameObject(GameObject selection) => selected = selection;
+        /// <summary>The stand-in has no keyboard navigation or submit, so no selection is kept.</summary>
+        public void SetSelectedGameObject(GameObject selection) { }
     }
 
     public class EventTrigger : MonoBehaviour
