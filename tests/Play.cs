@@ -56,7 +56,6 @@ namespace Game.Tests
             foreach (Text text in All<Text>()) if (text.enabled && !string.IsNullOrEmpty(text.text)) texts.Add(text.text);
             return texts;
         }
-        internal bool Shows(string text) => Texts().Contains(text);
 
         internal T Named<T>(string name) where T : Component => All<T>().Find(c => c.gameObject.name == name);
 

@@ -42,17 +42,13 @@ namespace UnityEngine
 
     public sealed class AudioClip : Object
     {
-        private float[] data;
         public int samples { get; private set; }
         public int frequency { get; private set; }
         public float length => frequency > 0 ? (float)samples / frequency : 0;
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new() { name = name, samples = lengthSamples, frequency = frequency, data = new float[lengthSamples * channels] };
-        public bool SetData(float[] samples, int offsetSamples)
-        {
-            Array.Copy(samples, 0, data, offsetSamples, Math.Min(samples.Length, data.Length - offsetSamples));
-            return true;
-        }
+            new() { name = name, samples = lengthSamples, frequency = frequency };
+        /// <summary>No sound is made and nothing reads samples back, so they are not kept.</summary>
+        public bool SetData(float[] samples, int offsetSamples) => true;
     }
 
     /// <summary>Keeps the playing state a real source would have; no sound is made.</summary>
@@ -67,7 +63,7 @@ namespace UnityEngine
         public int timeSamples { get; set; }
         public int priority { get; set; } = 128;
         public void Play() { isPlaying = clip; paused = false; }
-        public void Stop() { isPlaying = paused = false; timeSamples = 0; }
+        public void Stop() => isPlaying = paused = false;
         public void Pause() { paused = isPlaying; isPlaying = false; }
         public void UnPause() { if (paused) isPlaying = true; paused = false; }
         public void PlayOneShot(AudioClip oneShot, float volumeScale) { }
