@@ -91,13 +91,13 @@ namespace QuaneVel
         {
             sprite.enabled = Active && !EyesOnly && (walk != null || attack != null);
             if (!sprite.enabled) return;
-            int row, column, columns; bool rising = elapsed > PounceEnd;
-            if ((elapsed < ApproachEnd || rising) && walk != null)
+            int column, row, columns; bool retreating = elapsed > PounceEnd;
+            if ((elapsed < ApproachEnd || retreating) && walk != null)
             {
                 // Eight walk frames play at 14 per second, and the retreat continues the same
                 // count.
                 int frame = Mathf.FloorToInt((elapsed - WarningTime) * 14f) % 8;
-                row = frame % 4; column = frame / 4; columns = 4; sprite.texture = walk;
+                column = frame % 4; row = frame / 4; columns = 4; sprite.texture = walk;
             }
             else if (attack != null)
             {
@@ -106,20 +106,20 @@ namespace QuaneVel
                         : 3 + Mathf.Clamp(Mathf.FloorToInt((elapsed - CrouchEnd) / .14f), 0, 2));
                 // Attack frames 1 and 2 play while crouched (0.23 s each), and frames 3 to 5 play
                 // through the pounce (0.14 s each).
-                row = frame % 3; column = frame / 3; columns = 3; sprite.texture = attack;
+                column = frame % 3; row = frame / 3; columns = 3; sprite.texture = attack;
             }
-            else { row = elapsed < CrouchEnd ? 2 : 0; column = 0; columns = 4; sprite.texture = walk; }
-            // Column 0 is the top half of the sheet. For example, walk frame 5 gives uv (0.25, 0,
+            else { column = elapsed < CrouchEnd ? 2 : 0; row = 0; columns = 4; sprite.texture = walk; }
+            // Row 0 is the top half of the sheet. For example, walk frame 5 gives uv (0.25, 0,
             // 0.25, 0.5).
-            sprite.uvRect = new Rect(row / (float)columns, .5f - column * .5f, 1f / columns, .5f);
+            sprite.uvRect = new Rect(column / (float)columns, .5f - row * .5f, 1f / columns, .5f);
             var rect = sprite.rectTransform;
             float height = columns == 4 ? 139f : 119f;
             rect.sizeDelta = new Vector2(154f, height);
-            rect.pivot = new Vector2(.5f, columns == 4 ? (column == 0 ? .202f : .289f) : .23f);
+            rect.pivot = new Vector2(.5f, columns == 4 ? (row == 0 ? .202f : .289f) : .23f);
             rect.anchoredPosition = Position + Vector2.up * Lift;
             // The sprite is mirrored while coming in and flips to face the other way while
             // retreating.
-            rect.localScale = new Vector3(rising ? 1f : -1f, 1f, 1f);
+            rect.localScale = new Vector3(retreating ? 1f : -1f, 1f, 1f);
             sprite.color = new Color(1f, 1f, 1f, Fade);
         }
     }
