@@ -855,12 +855,11 @@ namespace FireEatsWords
             text.alignment = TextAnchor.MiddleCenter;
             text.color = color;
             text.raycastTarget = false;
-            // Only light text gets a drop shadow. Its alpha uses BurnSeconds, so changing the burn
-            // time also changes shadow strength.
+            // Only light text gets a drop shadow.
             if (color != Ink && color.r > 0.5f)
             {
                 var shadow = item.gameObject.AddComponent<Shadow>();
-                shadow.effectColor = new Color(0.02f, 0.03f, 0.07f, BurnSeconds);
+                shadow.effectColor = new Color(0.02f, 0.03f, 0.07f, 0.85f);
                 shadow.effectDistance = new Vector2(1.0f, -2.0f);
             }
             return text;

@@ -519,11 +519,11 @@ namespace QuaneVel
                 // Trail obstacles exist only on the last stretch of each stage. Stage 0 blocks the
                 // fork rock, stage 1 the stream, stage 2 the house front.
                 if (TrailStretch != TrailStretches - 1) return false;
-                if (TrailStage == 0) return CampIllustrations.Footprint(point, CampIllustrations.ForkRock + Vector2.up * LateWindInterval, 48, 25);
+                if (TrailStage == 0) return CampIllustrations.Footprint(point, CampIllustrations.ForkRock + Vector2.up * 12, 48, 25);
                 // On the stream stretch the water blocks a 32-unit band around x 705, except at
                 // the two crossing bands.
                 if (TrailStage == 1) return Mathf.Abs(point.x - TrailStreamCenter) < 32 && !TrailCrossing(point.y);
-                return CampIllustrations.Footprint(point, HomeDoor + new Vector2(LateWindInterval, 22f), 65, ForestLightTime);
+                return CampIllustrations.Footprint(point, HomeDoor + new Vector2(12, 22f), 65, 20);
             }
             return CampIllustrations.Footprint(point, CampIllustrations.TentBase + Vector2.up * 24, 79, 34) ||
                    CampIllustrations.Footprint(point, CampIllustrations.FireBase, 62, 32) ||
@@ -552,8 +552,8 @@ namespace QuaneVel
         private int FindNearby()
         {
             if (InTrail) return -1;
-            // Interaction radius is 58 units, the value of VulnerableHeat.
-            int best = -1; float bestDistance = VulnerableHeat;
+            // Interaction radius is 58 units.
+            int best = -1; float bestDistance = 58;
             void Candidate(int id, Vector2 pos) { float d = Vector2.Distance(Player, pos); if (d < bestDistance) { bestDistance = d; best = id; } }
             if (!HasBackpack) Candidate(BackpackAction, CampIllustrations.BackpackBase + Vector2.up * 14);
             if (ForestFireflyVisible) Candidate(ForestLightAction, ForestLight);
@@ -730,7 +730,7 @@ namespace QuaneVel
                 // Roughly three of four alerts play the cutaway.
                 if (Clock < Duration && UnityEngine.Random.value < .75f)
                 { hungerCutaway = .001f; Moving = false; }
-                Say("Кря! Костёр проголодался!", BurnInterval);
+                Say("Кря! Костёр проголодался!", 2.5f);
             }
             if (Heat >= 52) warned = false;
             // The attack schedule keeps advancing during an overfeed, so a skipped attack is lost
@@ -815,7 +815,7 @@ namespace QuaneVel
             if (trailWolf.Active)
             {
                 var result = trailWolf.Update(dt, Player);
-                if (result == TrailWolf.Result.Escaped) Say("Ты ушёл от волка. Попробуй другую тропу.", BurnInterval);
+                if (result == TrailWolf.Result.Escaped) Say("Ты ушёл от волка. Попробуй другую тропу.", 2.5f);
                 else if (result == TrailWolf.Result.Caught)
                 { Player = new Vector2(530, 318); Moving = false; Say("Волк прогнал тебя обратно к развилке.", 3); }
                 return;
@@ -844,8 +844,8 @@ namespace QuaneVel
                 }
                 return;
             }
-            // x 1090 (bridge x minus 550) is the exit edge of every trail stretch.
-            if (Player.x < BridgeX - 550f) return;
+            // x 1090 is the exit edge of every trail stretch.
+            if (Player.x < 1090f) return;
             if (!lastStretch)
             {
                 TrailStretch++; Player = new Vector2(75, 315); return;
@@ -858,7 +858,7 @@ namespace QuaneVel
                 TrailStage++; TrailStretch = 0; wolfEncounterTriggered = false; Player = new Vector2(75, 315);
                 Say(TrailStage == 1 ? "Впереди ручей." : "Среди деревьев видно тёплое окно.", 3);
             }
-            else { Player = new Vector2(965, Player.y); Say("Тропа обрывается. Поищи другой проход.", BurnInterval); }
+            else { Player = new Vector2(965, Player.y); Say("Тропа обрывается. Поищи другой проход.", 2.5f); }
         }
         private void Say(string value, float seconds) { notice = value; noticeTime = seconds; }
         private void UpdateCutawayZoom()
@@ -1050,7 +1050,7 @@ namespace QuaneVel
             {
                 // Three 300-wide strips centred at 300, 600 and 900, each showing one third of the
                 // texture.
-                var fragment = Rect("Route fragment " + (i + 1), routeMap, new Vector2(300 + i * 300, 341), new Vector2(Duration, 490)).gameObject.AddComponent<RawImage>();
+                var fragment = Rect("Route fragment " + (i + 1), routeMap, new Vector2(300 + i * 300, 341), new Vector2(300, 490)).gameObject.AddComponent<RawImage>();
                 fragment.texture = texture; fragment.uvRect = new Rect(i / 3f, 0, 1f / 3, 1); fragment.raycastTarget = false;
                 routeFragments[i] = fragment;
             }
@@ -1065,9 +1065,9 @@ namespace QuaneVel
             HasInstructionArt = true;
             instructionCloseup = Rect("Instruction close-up", frame, new Vector2(600, 337.5f), frame.sizeDelta);
             // The image is 12 units wider than the frame and raised 12, keeping its proportions.
-            var bounds = frame.sizeDelta; float width = bounds.x + LateWindInterval;
+            var bounds = frame.sizeDelta; float width = bounds.x + 12;
             float height = width * texture.height / texture.width;
-            var image = Rect("Hands holding paper", instructionCloseup, bounds * .5f + Vector2.up * LateWindInterval, new Vector2(width, height)).gameObject.AddComponent<RawImage>();
+            var image = Rect("Hands holding paper", instructionCloseup, bounds * .5f + Vector2.up * 12, new Vector2(width, height)).gameObject.AddComponent<RawImage>();
             image.texture = texture; image.raycastTarget = false;
             var ink = new Color32(72, 41, 37, 255);
             instructionLeaf = Rect("Turning page", instructionCloseup, bounds * .5f, bounds);
