@@ -247,7 +247,7 @@ namespace QuaneVel
             var stem = new Color32(94, 81, 116, 255);
             var light = new Color32(145, 130, 156, 255);
             var dark = new Color32(61, 53, 82, 255);
-            Vector2 At(float cf, float cg) { return rock + new Vector2(cf, cg); }
+            Vector2 At(float x, float y) { return rock + new Vector2(x, y); }
             void Outline(Vector2 from, Vector2 to) { Line(from, to, 7f, Ink); }
 
             Oval(At(1f, -3f), new Vector2(53f, 15f),
@@ -952,13 +952,13 @@ namespace QuaneVel
                 Line(duck + new Vector2(-9f, 35f), duck + new Vector2(-9f, 10f), 4f, Ink);
                 // The beak flaps only while the fire is lit at night with Heat at or below 45, the
                 // same threshold that turns the HUD heat bar red.
-                var creatureOpening = duck + new Vector2(8f,
+                var head = duck + new Vector2(8f,
                     12f + (Game.Lit && !Game.Dawn && Game.Heat <= 45f
                         ? Mathf.Sin(time * 17f) * 4f : 0f));
-                Oval(creatureOpening, new Vector2(13f, 8f), Gold);
-                Oval(creatureOpening + new Vector2(6f, 8f), new Vector2(7f, 7f), Gold);
-                Oval(creatureOpening + new Vector2(13f, 7f), new Vector2(4f, 2f), Red);
-                Oval(creatureOpening + new Vector2(8f, 10f), new Vector2(1.6f, 1.6f), Ink);
+                Oval(head, new Vector2(13f, 8f), Gold);
+                Oval(head + new Vector2(6f, 8f), new Vector2(7f, 7f), Gold);
+                Oval(head + new Vector2(13f, 7f), new Vector2(4f, 2f), Red);
+                Oval(head + new Vector2(8f, 10f), new Vector2(1.6f, 1.6f), Ink);
             }
 
             // Alert marks show only when the camp illustration replaces the drawn duck and no
@@ -1154,13 +1154,13 @@ namespace QuaneVel
             var claws = Game.OverfeedGrowth > 0f;
             Vector2 RibbonPoint(float t)
             {
-                var fight = claws ? 25f : 24f;
+                var amplitude = claws ? 25f : 24f;
                 // Both offsets carry sin(t·π), which is zero at both ends, so the ribbon always
                 // starts at start and finishes at the hand.
                 var offset = claws
-                    ? Mathf.Sin(t * Mathf.PI) * fight * side
+                    ? Mathf.Sin(t * Mathf.PI) * amplitude * side
                     : Mathf.Sin(t * Mathf.PI * 2f + Mathf.Sin(time * 7f) * 0.42f)
-                      * Mathf.Sin(t * Mathf.PI) * fight * side;
+                      * Mathf.Sin(t * Mathf.PI) * amplitude * side;
                 return Vector2.Lerp(start, hand, t) + normal * offset;
             }
             float Width(float t)
@@ -1362,9 +1362,9 @@ namespace QuaneVel
             }
             else if (id == 5)
             {
-                for (var seat = 0; seat < 2; seat++)
+                for (var cone = 0; cone < 2; cone++)
                 {
-                    var q = p + new Vector2(-7f + seat * 14f, seat * 5f) * scale;
+                    var q = p + new Vector2(-7f + cone * 14f, cone * 5f) * scale;
                     Oval(q, new Vector2(10f, 13f) * scale, Ink);
                     Oval(q + Vector2.up * scale, new Vector2(7f, 10f) * scale, Wood);
                     for (var line = -1; line <= 1; line++)
@@ -1779,7 +1779,7 @@ namespace QuaneVel
             // 337.5) lands on the mesh origin, which makes the view 1200 by 675 units with y up.
             // Example: with cameraX 400, world (1000, 337.5) becomes (0, 0) and world (400, 0)
             // becomes (-600, -337.5).
-            mesh.AddVert((Vector3)(point - new Vector2(600f + cameraX, 337.5f)),
+            mesh.AddVert(point - new Vector2(600f + cameraX, 337.5f),
                 color, Vector2.zero);
         }
     }
