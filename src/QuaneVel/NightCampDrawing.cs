@@ -366,8 +366,8 @@ namespace QuaneVel
         {
             // The bridge is centered on the creek strip drawn at x 1640 in PaintForestPaths.
             // Planks step 12 from x - 49 to x + 47.
-            var x = 1640f;
-            var top = 339f;
+            var x = NightCamp.BridgeX;
+            var top = NightCamp.BridgePassY;
 
             // A plank bridge over the creek with a rail on each side.
             Box(new Vector2(x, top - 7f), new Vector2(112f, 87f), Coal);
@@ -534,7 +534,7 @@ namespace QuaneVel
             }
             if (!Game.HasCreekArt)
             {
-                Box(new Vector2(1640f, 337f), new Vector2(78f, 676f),
+                Box(new Vector2(NightCamp.BridgeX, 337f), new Vector2(78f, 676f),
                     new Color32(46, 83, 104, 255));
             }
             for (var i = 0; i < 12; i++)
@@ -841,7 +841,7 @@ namespace QuaneVel
                 // Floor plants are skipped where they would sit on the stream, whose banks reach
                 // 42 units either side of x 705. On the house stage they are skipped in the upper
                 // right.
-                if ((stage == 1 && stretch == 2 && Mathf.Abs(x - 705f) < 58f)
+                if ((stage == 1 && stretch == 2 && Mathf.Abs(x - NightCamp.TrailStreamCenter) < 58f)
                     || (stage == 2 && stretch == 2 && x > 995f && y > 345f))
                     continue;
                 var p = new Vector2(x, y);
@@ -872,7 +872,7 @@ namespace QuaneVel
 
         private void PaintHomeStream()
         {
-            Vector2 Bank(float y) { return new Vector2(705f, y); }
+            Vector2 Bank(float y) { return new Vector2(NightCamp.TrailStreamCenter, y); }
             for (var y = 0f; !Game.HasCreekArt && y < 676f; y += 12f)
             {
                 var a = Bank(y); var b = Bank(y + 12f);
@@ -953,7 +953,7 @@ namespace QuaneVel
                 // The beak flaps only while the fire is lit at night with Heat at or below 45, the
                 // same threshold that turns the HUD heat bar red.
                 var head = duck + new Vector2(8f,
-                    12f + (Game.Lit && !Game.Dawn && Game.Heat <= 45f
+                    12f + (Game.Lit && !Game.Dawn && Game.Heat <= NightCamp.WarningHeat
                         ? Mathf.Sin(time * 17f) * 4f : 0f));
                 Oval(head, new Vector2(13f, 8f), Gold);
                 Oval(head + new Vector2(6f, 8f), new Vector2(7f, 7f), Gold);
@@ -1081,7 +1081,7 @@ namespace QuaneVel
                 // Only the newest piece burns. MapBurn 1.25 gives burn 0.5, and 2.5 or more gives
                 // 1.
                 var burn = latest
-                    ? Mathf.Clamp01(Game.MapBurn / 2.5f) : 0f;
+                    ? Mathf.Clamp01(Game.MapBurn / NightCamp.BurnInterval) : 0f;
                 var p = map + new Vector2(-41f + i * 28f, (i % 2) * 3f);
                 var top = p + new Vector2(-5f, -15f);
                 var lower = p + new Vector2(7f, 17f);
@@ -1442,7 +1442,7 @@ namespace QuaneVel
                     var x = screenX < 15f ? 25f : 1175f;
                     var direction = screenX < 15f ? -1f : 1f;
                     var edge = new Vector2(x, 311f);
-                    var flame = Game.Heat <= 45f ? Red : Gold;
+                    var flame = Game.Heat <= NightCamp.WarningHeat ? Red : Gold;
                     Oval(edge, new Vector2(18f, 18f), Ink);
                     Tri(edge + new Vector2(9f * direction, 0f),
                         edge + new Vector2(-5f * direction, 7f),
@@ -1571,7 +1571,7 @@ namespace QuaneVel
             if (held > 0f)
             {
                 Capsule(new Vector2(504f + held * 0.5f, 634f), new Vector2(held, 12f),
-                    Game.Heat <= 45f ? Red : Gold);
+                    Game.Heat <= NightCamp.WarningHeat ? Red : Gold);
             }
             if (Game.Lit && !Game.Dawn && Game.HeldFuel > 0f)
             {
