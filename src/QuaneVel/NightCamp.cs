@@ -375,12 +375,12 @@ namespace QuaneVel
         {
             var keys = Keyboard.current;
             // R serves both the menu's retry and, after reaching home, a restart.
-            bool notebookKey = keys?.rKey.wasPressedThisFrame == true;
+            bool retryKey = keys?.rKey.wasPressedThisFrame == true;
             bool escape = keys?.escapeKey.wasPressedThisFrame == true;
             if (menu.BlocksGame)
             {
                 if (escape) menu.Escape();
-                else if (notebookKey) menu.RetryDefeat();
+                else if (retryKey) menu.RetryDefeat();
                 return;
             }
             // Escape opens the pause menu only when no overlay or ending is using it.

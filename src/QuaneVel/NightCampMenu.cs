@@ -448,10 +448,10 @@ namespace QuaneVel
                     float sag = Mathf.Sin(px * .065f) * 1.8f + Mathf.Sin(px * .21f) * .65f;
                     // Distance to the nearer end, reduced away from the middle row 46, so both
                     // ends taper to rounded points.
-                    float leftRound = Mathf.Min(px, 383 - px) - Mathf.Abs(py - 46f) * .16f;
+                    float endRound = Mathf.Min(px, 383 - px) - Mathf.Abs(py - 46f) * .16f;
                     float top = py - 5f - sag;
                     float bottom = 86f - py + sag * .65f;
-                    float edge = Mathf.Min(leftRound, Mathf.Min(top, bottom));
+                    float edge = Mathf.Min(endRound, Mathf.Min(top, bottom));
                     if (edge < -.5f) continue;
                     float plankLine = Mathf.Sin(py * 1.13f + Mathf.Sin(px * .023f + py * .12f) * 2.1f);
                     float grain = Mathf.PerlinNoise(px * .09f, py * .25f);
@@ -467,7 +467,7 @@ namespace QuaneVel
                     // lower and end bands.
                     if (edge < 3.5f) baseColor = darkWood;
                     else if (top < 8f) baseColor = lowerWood;
-                    else if (bottom < 6f || leftRound < 6f) baseColor = warmWood;
+                    else if (bottom < 6f || endRound < 6f) baseColor = warmWood;
                     // Two nail holes sit 24 px in from each end on the middle row, with their
                     // lower half drawn lighter.
                     float holeDx = Mathf.Min(Mathf.Abs(px - 24), Mathf.Abs(px - 359));
