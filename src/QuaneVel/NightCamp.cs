@@ -845,7 +845,7 @@ namespace QuaneVel
                 return;
             }
             // x 1090 is the exit edge of every trail stretch.
-            if (Player.x < 1090f) return;
+            if (Player.x < 1090) return;
             if (!lastStretch)
             {
                 TrailStretch++; Player = new Vector2(75, 315); return;
